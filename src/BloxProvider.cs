@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BloxProvider : MonoBehaviour
+{
+    public static string METHOD_LOADBLOXDATA = "loadBloxData";
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Brilafen.Editor
+{
+    public class EditorProperties
+    {
+
+        public EditorProperties()
+        {
+        }
+    }
+}

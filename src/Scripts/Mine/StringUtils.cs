@@ -1,0 +1,6 @@
+public class StringUtils
+{
+    public StringUtils()
+    {
+    }
+}
