@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public delegate void BloxRendererComplete();
 
 /// <summary>
 /// Blox renderer generates voxel models

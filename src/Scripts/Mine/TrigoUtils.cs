@@ -27,7 +27,7 @@ public class TrigoUtils
 	/// </summary>
 	public static bool IsAngleBetween(float pAngle, float pAngleMin, float pAngleMax)
 	{
-		pAngle = (pAngle+180)%360 - 180;
+		pAngle = BetweenPiAndMinusPi(pAngle);
 		pAngleMin = BetweenPiAndMinusPi(pAngleMin);
 		pAngleMax = BetweenPiAndMinusPi(pAngleMax);
 		

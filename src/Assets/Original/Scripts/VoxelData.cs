@@ -4,6 +4,12 @@ public class VoxelData : System.ICloneable {
 	public bool isLandLocked = false;
 	public bool isTreated = false;
 
+	//a voxel with no style yet
+	public VoxelData(Vector3int pPosition)
+	{
+		_position = pPosition;
+	}
+
 	public VoxelData(Vector3int pPosition, VoxelStyle pVoxelStyle)
 	{
 		_position = pPosition;

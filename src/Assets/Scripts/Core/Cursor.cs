@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Priderio.Data.Xml;
 using UnityEngine;
 
 public class Cursor : MonoBehaviour {

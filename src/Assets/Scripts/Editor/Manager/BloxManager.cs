@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Brilafen;
 
-public delegate void BloxLoaded();
 	
 //used to manage a blox, create, loadBlox in editor and in the pads.
 public class BloxManager : MonoBehaviour

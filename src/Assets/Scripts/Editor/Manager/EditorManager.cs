@@ -166,7 +166,7 @@ public class EditorManager : AbstractUIEditor
 				set {
 					base.SelectedMode = value;
 			
-					if(_selectedMode == EditorMode.PICK){
+					if(_selectedMode == EditorMode.COLOR){
 						if(cursor != null){
 							cursor.resetPreview();
 						}

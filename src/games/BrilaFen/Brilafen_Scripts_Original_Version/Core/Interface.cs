@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-using Brilafen.UI;
-using Brilafen.UI.Tools;
-using Brilafen.UI.Gesture;
 
 
 
@@ -139,7 +136,7 @@ public class Interface : AbstractUIEditor {
 		}
 		set {
 			_selectedMode = value;
-			if(_selectedMode == Brilafen.Editor.EditorMode.EDIT) {
+			if(_selectedMode == Brilafen.Editor.EditorMode.COLOR) {
 				cursor.resetPreview();
 				if(_selectedTool != Brilafen.Editor.EditorTool.SELECT) {
 					SelectedTool = _selectedTool;

@@ -87,7 +87,7 @@ public class PenRemoveTool : AbstractTool
                 _selectedVoxel = (chunkHit.point - (chunkHit.normal / 2)).ToGrid();
                 cursor.transform.position = new Vector3(_selectedVoxel.x, _selectedVoxel.y, _selectedVoxel.z);
             }
-            if (hits.Length == 0 && _interface.SelectedTool != EditorTool.SELECT && _interface.SelectedMode == EditorMode.BUILD)
+            if (hits.Length == 0 && _interface.SelectedTool != EditorTool.SELECT && _interface.SelectedMode == EditorMode.COLOR)
             {
                 if (cursor.isCursorVisible)
                 {
