@@ -58,6 +58,11 @@ public class MessageTests
             Assert.Equal(Vector3.back, hit.normal);
             ray = new Ray(new Vector3(11, 1, -10), Vector3.forward);
             Assert.False(Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("chunk")));
+
+            // a new model takes the place of the last one
+            app.Lines("LoadBloxData-[[0,5,0,FF0000,0]]");
+            ray = new Ray(new Vector3(11, 0, -10), Vector3.forward);
+            Assert.False(Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("chunk")));
         }
     }
 

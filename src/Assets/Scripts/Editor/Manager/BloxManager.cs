@@ -78,7 +78,7 @@ public class BloxManager : MonoBehaviour
 		BloxRenderer[] renderers = FindObjectsOfType(typeof(BloxRenderer)) as BloxRenderer[];
 		foreach(BloxRenderer renderer in renderers){
 			if( renderer.transform.parent == bloxContainer.transform){
-				BloxRenderer.DestroyImmediate(renderer);
+				BloxRenderer.DestroyImmediate(renderer.gameObject);
 			}
 		}
 				
