@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +23,19 @@ public class App : IDisposable
         Console.SetError(Log);
         Host = new Host(Sandbox, Sent.Add);
         Lines(pLines);
+    }
+
+    // "x y" on the screen over a world point, as the touch lines take it
+    public static string At(Vector3 pWorld)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(pWorld);
+        return screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
+    }
+
+    // a tap over a world point, and the time for a tap that waits for a second one
+    public void Tap(Vector3 pWorld)
+    {
+        Lines("@down " + At(pWorld), "@up", "@wait 0.5");
     }
 
     public void Lines(params string[] pLines)

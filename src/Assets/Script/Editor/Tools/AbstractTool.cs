@@ -186,9 +186,21 @@ public class AbstractTool : MonoBehaviour {
     }
 
     /// <summary>
-    /// <para> Not implemented </para>
+    /// <para> One finger turns the camera about the cursor's center, two fingers move it. </para>
     /// </summary>
     public virtual void swipe(Gesture gesture) {
+        if (!_flags._isLongTap) {
+            Touch touch = Input.GetTouch(0);
+            if (Input.touchCount == 1 && !_flags._isSwipeModeTranslate) {
+                Vector3int center = cursor.getPosition() + new Vector3int((int)cursor.width, (int)cursor.height, (int)cursor.depth) / 2;
+                Vector3 pivot = new Vector3(center.x, center.y, center.z);
+                Vector3 axis = _bloxCamera.mainCamera.transform.TransformDirection(new Vector3(-touch.deltaPosition.y, touch.deltaPosition.x, 0.0f));
+                _bloxCamera.mainCamera.transform.RotateAround(pivot, axis, model.toolsSettings.RotateSpeed * touch.deltaPosition.magnitude * Time.deltaTime);
+            } else if (Input.touchCount == 2 || _flags._isSwipeModeTranslate) {
+                _flags._isSwipeModeTranslate = true;
+                _bloxCamera.mainCamera.transform.Translate(-touch.deltaPosition * Time.deltaTime * (_bloxCamera.OrthographicSize / 10));
+            }
+        }
     }
 
     /// <summary>

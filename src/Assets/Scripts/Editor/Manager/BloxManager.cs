@@ -56,12 +56,12 @@ public class BloxManager : MonoBehaviour
 	}
 	//to do after the blox is loaded
 	public virtual void onBloxLoaded (){
+		if( bloxLoadedDelegate != null){
+			bloxLoadedDelegate();
+		}
 		BloxCamera bloxCamera =  FindObjectOfType(typeof(BloxCamera)) as BloxCamera;
 		if( bloxCamera ){
 			bloxCamera.centerBlox(false, Camera.main.pixelWidth, Camera.main.pixelHeight, 1.1f);
-		}
-		if( bloxLoadedDelegate != null){
-			bloxLoadedDelegate();
 		}
 
 		//test
