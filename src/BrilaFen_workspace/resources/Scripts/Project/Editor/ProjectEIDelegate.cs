@@ -368,7 +368,7 @@ public class ProjectEIDelegate : EIDelegate {
 			editor.resetPreview ();
 			BloxManager manager = FindObjectOfType(typeof(BloxManager)) as BloxManager;
 			
-			manager.Paste(editor.getCursorPosition(), EditorAction.ActionType.NORMAL, null); 
+			manager.Paste(editor.getCursorPosition(), EditorAction.ActionType.MIRROR, null); 
 		}
 		
 		if(pMessage == "EditorToolSelectionMirrorCancel")
