@@ -52,7 +52,7 @@ public class App : IDisposable
         Sent.Clear();
         Host.Line("getCurrentBloxData");
         string data = Sent.Single(m => m.StartsWith("BloxData-")).Substring("BloxData-".Length);
-        return data.Trim('[', ']').Split("],[", StringSplitOptions.RemoveEmptyEntries).OrderBy(v => v).ToList();
+        return data.Trim('[', ']').Split("],[", StringSplitOptions.RemoveEmptyEntries).OrderBy(v => v, StringComparer.Ordinal).ToList();
     }
 
     public static void Near(Vector3 pExpected, Vector3 pActual)

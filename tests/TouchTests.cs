@@ -142,7 +142,7 @@ public class TouchTests
             // seen from the side, the right face resizes it
             Camera.main.transform.RotateAround(cursor.transform.position, Vector3.up, -30);
             Vector3 side = cursor.transform.position + new Vector3(0.5f, 0, 0.2f);
-            app.Lines("@down " + App.At(side), "@move " + App.At(side + Vector3.right), "@move " + App.At(side + 2 * Vector3.right), "@up");
+            app.Lines("@down " + App.At(side), "@move " + App.At(side + Vector3.right), "@move " + App.At(side + Vector3.right * 2), "@up");
             Assert.Equal(new Vector3int(1, 1, 0), cursor.getPosition());
             Assert.Equal(new Vector3int(3, 1, 1), cursor.getSize());
         }
