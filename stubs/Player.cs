@@ -201,9 +201,9 @@ namespace UnityEngine
         {
             foreach (Coroutine co in _coroutines)
             {
-                for (Transform t = co.owner.transform; t != null; t = t.parent)
+                for (Transform t = co.owner.transform; !ReferenceEquals(t, null); t = t.parent)
                 {
-                    if (co.owner == pTarget || t.gameObject == pTarget)
+                    if (ReferenceEquals(co.owner, pTarget) || ReferenceEquals(t.gameObject, pTarget))
                     {
                         co.done = true;
                     }

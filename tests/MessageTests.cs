@@ -41,6 +41,15 @@ public class MessageTests
     }
 
     [Fact]
+    public void ALevelLoadStopsTheCoroutinesOfTheScriptsItDestroys()
+    {
+        using (App app = new App("LoadLevel-Editor", "LoadLevel-Preview"))
+        {
+            Assert.DoesNotContain("Exception", app.Log.ToString());
+        }
+    }
+
+    [Fact]
     public void LoadingBuildsTheChunksAndCentresTheCamera()
     {
         using (App app = new App("LoadLevel-Editor", MODEL))

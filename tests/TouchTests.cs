@@ -73,6 +73,18 @@ public class TouchTests
     }
 
     [Fact]
+    public void TheFirstToolPenAddsBeforeAnyToolIsChosen()
+    {
+        using (App app = new App("LoadLevel-Editor", "LoadBloxData-[[0,0,0,FF0000,0],[8,0,0,00FF00,0]]"))
+        {
+            app.Tap(new Vector3(8, 0, 0));
+            app.Tap(new Vector3(5, 3, 0));
+            Assert.NotNull(App.Find<BloxManager>().getVoxel(new Vector3int(5, 3, -1)));
+            Assert.DoesNotContain("Exception", app.Log.ToString());
+        }
+    }
+
+    [Fact]
     public void PenRemoveTakesOnTheGridAndDrawingTakesInOneStep()
     {
         using (App app = Editor(3))

@@ -37,6 +37,7 @@ public class AbstractUIEditor : MonoBehaviour {
 			cursor.transform.position = new Vector3 (0, 0, 0);
 		
 			cursor.gameObject.layer = LayerMask.NameToLayer ("cursor");
+			_currentTool.init (flags, cursor);
 		}
 		
 	}
