@@ -25,6 +25,6 @@ public class VoxelStyle
 
     public string getIdentifier()
     {
-        return "style_c-" + ((int)color.r).ToString("X") + ((int)color.g).ToString("X") + ((int)color.b).ToString("X") + "_a-"+ ((int)color.a).ToString("X");
+        return "style_c-" + color.getHexStringFromColor() + "_a-"+ Mathf.RoundToInt(color.a * 255).ToString("X2");
     }
 }

@@ -9,7 +9,9 @@ public class AvatarTests
     private const string FEATURES = "setAvatarFeatures-0&HAIR_1&haircuts/hair-1&CLOTHES_1&clothes/clothes-3&EYEBROW_1&eyebrows/eyebrow"
         + "-4&EYES_1&eyes/eye-5&NOSE_1&noses/nose-6&EAR_1&ears/ear-7&MOUTH_BASE_1&mouths/mouth_base";
 
-    // each zip holds a blox.txt whose voxel at the origin marks the feature's place and is left out
+    private static readonly byte[] ICON = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+
+    // each zip holds a blox.txt whose voxel at the origin marks the feature's place and is left out, and a binary icon
     private static void Zip(App app, string pName, string pVoxels, string pEntry = null)
     {
         Directory.CreateDirectory(app.Sandbox + "/Documents");
@@ -18,6 +20,10 @@ public class AvatarTests
             using (StreamWriter writer = new StreamWriter(zip.CreateEntry("blox.txt").Open()))
             {
                 writer.Write("[[0,0,0,000000,0]," + pVoxels + "]");
+            }
+            using (Stream icon = zip.CreateEntry("icon.png").Open())
+            {
+                icon.Write(ICON, 0, ICON.Length);
             }
             if (pEntry != null)
             {
@@ -57,6 +63,7 @@ public class AvatarTests
             Assert.Equal("BloxUpdated", app.Sent.Last());
             app.Lines("setAvatarFeatureColors-2-AABBCC-000000-000000-000000-000000-000000", "setAvatarFeatureColors-4-111111-222222-333333-444444-555555-666666", "initAvatar");
             Assert.Equal("BloxLoaded", app.Sent.Last());
+            Assert.Equal(ICON, File.ReadAllBytes(app.Sandbox + "/tmp/brilafen/avatar/icon.png"));
             Assert.Equal(new[] { "0,-5,0,E5662F,0", "0,0,5,AABBCC,0", "0,5,0,E69E55,0", "1,-1,0,BA1921,0", "1,1,0,548691,0",
                 "1,2,0,444444,0", "1,3,0,BA1921,0", "7,0,0,A29EAF,0" }, app.Voxels());
         }

@@ -131,11 +131,13 @@ public class EditorCommandTests
             Assert.Equal(new Vector3int(3, 1, 2), cursor.getSize());
             app.Lines("EditorToolSelectionRotateConfirm");
             Assert.Equal("0,0,0,FF0000|1,0,0,FF0000|1,0,1,00FF00|5,0,0,0000FF", Model());
+            Assert.False(App.Find<EditorManager>().IsCursorSelectModeRotate);
             app.Lines("EditorUndo");
             Assert.Equal(ORIGINAL, Model());
 
             app.Lines("EditorToolSelectionRotate", "EditorToolSelectionRotateLeft", "EditorToolSelectionRotateCancel");
             Assert.Equal("", Preview());
+            Assert.False(App.Find<EditorManager>().IsCursorSelectModeRotate);
             Assert.Equal(ORIGINAL, Model());
         }
     }

@@ -256,6 +256,12 @@ public class TouchTests
             Assert.Equal(start, Camera.main.transform.position);
             Assert.Equal(size, Camera.main.orthographicSize);
             Assert.Equal(Quaternion.identity, App.Find<BloxManager>().transform.rotation);
+
+            float fieldOfView = Camera.main.fieldOfView;
+            app.Lines("setCameraMode1");
+            Assert.NotEqual(fieldOfView, Camera.main.fieldOfView);
+            app.Tap(Vector3.zero);
+            Assert.Equal(fieldOfView, Camera.main.fieldOfView);
         }
     }
 }

@@ -115,7 +115,7 @@ public class BloxCamera : MonoBehaviour {
 			float buildingRect_time = 0.5f;
 			string buildingRect_easingFunction = "easeOutExpo";
 			iTween.RotateTo(bloxManager.gameObject, iTween.Hash("rotation", Quaternion.identity.eulerAngles, "time", buildingRect_time, "easetype", buildingRect_easingFunction));
-			iTween.ValueTo(gameObject, iTween.Hash("from", OrthographicSize, "to", originalOrthographicSize,"time",buildingRect_time,"easetype", buildingRect_easingFunction,"onupdatetarget",gameObject,"onupdate","onZoomUpdate"));
+			iTween.ValueTo(gameObject, iTween.Hash("from", isOrthographic ? OrthographicSize : FieldOfView, "to", isOrthographic ? originalOrthographicSize : originalFOV,"time",buildingRect_time,"easetype", buildingRect_easingFunction,"onupdatetarget",gameObject,"onupdate","onZoomUpdate"));
 			iTween.MoveTo(gameObject, iTween.Hash("position", camStartPos, "time", buildingRect_time, "easetype", buildingRect_easingFunction));
 			iTween.RotateTo(gameObject, iTween.Hash("rotation", camStartRot, "time", buildingRect_time, "easetype", buildingRect_easingFunction));
 		}  else {

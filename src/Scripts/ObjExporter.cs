@@ -58,6 +58,7 @@ public class ObjExporter {
             }
         } catch (System.Exception) {
             Dbg.Log("Error creating MTL");
+            throw;
         }
 
         content.Append("mtllib " + filename + ".mtl\n");
@@ -175,7 +176,8 @@ public class ObjExporter {
                 writer.WriteLine(content.ToString());
             }
         } catch (System.Exception) {
-            Dbg.Log("Error creating MTL");
+            Dbg.Log("Error creating OBJ");
+            throw;
         }
 
         Dbg.Log("EXPORT COMPLETE");

@@ -85,20 +85,20 @@ public class ZipUtils
                         lPath += zipEntry.Name;
                         int size = 2048;
                         byte[] data = new byte[size];
-                        string content = string.Empty;
+                        MemoryStream content = new MemoryStream();
                         while (true)
                         {
                             size = zipInputStream.Read(data, 0, data.Length);
                             if (size > 0)
                             {
-                                content += Encoding.ASCII.GetString(data, 0, size);
+                                content.Write(data, 0, size);
                             }
                             else
                             {
                                 break;
                             }
                         }
-                        File.WriteAllText(lPath, content);
+                        File.WriteAllBytes(lPath, content.ToArray());
                     }
                 }
             }

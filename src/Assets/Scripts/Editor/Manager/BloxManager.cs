@@ -192,10 +192,13 @@ public class BloxManager : MonoBehaviour
 	//paint the voxel if it already exist, add if it doesn't, send event
 	public void brush(Vector3int pPosition, VoxelStyle pNewStyle, bool pSaveUndo = true, bool saveInCurrentAction = false)
 	{		 
-		VoxelData voxelData = getVoxel(pPosition).Clone() as VoxelData;
+		VoxelData voxelData = getVoxel(pPosition);
+		//if no voxel, instatiate one, still empty
+		voxelData = voxelData == null ? new VoxelData(pPosition) : voxelData.Clone() as VoxelData;
+		bool isNewStyle = voxelData.VoxelStyle == null || !voxelData.VoxelStyle.isEqualTo(pNewStyle);
 
 		//save context for undo
-		if(pSaveUndo && !voxelData.VoxelStyle.isEqualTo(pNewStyle))
+		if(pSaveUndo && isNewStyle)
 		{
 			//only if the new style is different
 			if(saveInCurrentAction){
@@ -207,10 +210,11 @@ public class BloxManager : MonoBehaviour
 				voxels.Add(pPosition, voxelData);
 				saveUndo(getAction(voxels), false);
 			}
-				
-			bloxRenderer.replaceVoxelStyle(pPosition, pNewStyle);
-		}else if(!saveInCurrentAction){
+		}else if(pSaveUndo && !saveInCurrentAction){
 			saveUndo(getAction(new Dictionary<Vector3int, VoxelData>()), false);	
+		}
+		if(isNewStyle && !bloxRenderer.replaceVoxelStyle(pPosition, pNewStyle)){
+			bloxRenderer.AddVoxel(pPosition, pNewStyle);
 		}
 
 		//send event

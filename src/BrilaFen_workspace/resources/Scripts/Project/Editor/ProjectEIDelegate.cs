@@ -311,7 +311,7 @@ public class ProjectEIDelegate : EIDelegate {
 		if(pMessage == "EditorToolSelectionRotateConfirm")
 		{
 			EditorManager editor = FindObjectOfType(typeof(EditorManager)) as EditorManager;
-			editor.IsCursorSelectModeMirror = false;
+			editor.IsCursorSelectModeRotate = false;
 			editor.resetPreview ();
 			BloxManager manager = FindObjectOfType(typeof(BloxManager)) as BloxManager;
 			
@@ -321,7 +321,7 @@ public class ProjectEIDelegate : EIDelegate {
 		if(pMessage == "EditorToolSelectionRotateCancel")
 		{
 			EditorManager editor = FindObjectOfType(typeof(EditorManager)) as EditorManager;
-			editor.IsCursorSelectModeMirror = false;
+			editor.IsCursorSelectModeRotate = false;
 			editor.resetPreview ();
 			BloxManager manager = FindObjectOfType(typeof(BloxManager)) as BloxManager;
 			manager.Undo ();

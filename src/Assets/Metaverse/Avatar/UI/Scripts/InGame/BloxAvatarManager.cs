@@ -144,7 +144,7 @@ public class BloxAvatarManager : BloxManager
 		
 		if(Application.isEditor)
 		{
-		ZipUtils.unzip(Config.getVar("localRoot") + "/Resources/bundles/avatarFeatures.bundle/shapes/" + modelFile + ".zip",  Application.temporaryCachePath + "/brilafen/avatar");
+		ZipUtils.unzip(Config.getVar("localRoot") + "/Resources/bundles/avatarFeatures.bundle/shapes/" + modelFile + ".zip",  DirectoryUtils.pathByRemovingLastPathComponent(Application.persistentDataPath) + "/tmp/brilafen/avatar");
 		}else{
 		ZipUtils.unzip(Application.persistentDataPath + "/" + modelFile + ".zip", DirectoryUtils.pathByRemovingLastPathComponent(Application.persistentDataPath) + "/tmp/brilafen/avatar");
 		}
@@ -324,7 +324,7 @@ public class BloxAvatarManager : BloxManager
 
 		if(Application.isEditor)
 		{
-		ZipUtils.unzip(Config.getVar("localRoot") + "/Resources/bundles/avatarFeatures.bundle/" + pFeature.filepath + ".zip",  Application.temporaryCachePath + "/brilafen/avatar");
+		ZipUtils.unzip(Config.getVar("localRoot") + "/Resources/bundles/avatarFeatures.bundle/" + pFeature.filepath + ".zip",  DirectoryUtils.pathByRemovingLastPathComponent(Application.persistentDataPath) + "/tmp/brilafen/avatar");
 		}else{
 		ZipUtils.unzip(Application.persistentDataPath + "/" + pFeature.filename + ".zip", DirectoryUtils.pathByRemovingLastPathComponent(Application.persistentDataPath) + "/tmp/brilafen/avatar");
 		}
