@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 
 public class ZipUtils
