@@ -33,7 +33,7 @@ public class BloxData {
 	}
 
     public BloxData Clone() {
-        return new BloxData(_voxels.CloneWithVector3Key() as Dictionary<Vector3int, VoxelData>);
+        return new BloxData(_voxels.CloneWithVector3Key());
     }
 
 	public void parseData(string pData, Dictionary<Color, Color> replaceColors = null, Vector3int? offset = null )

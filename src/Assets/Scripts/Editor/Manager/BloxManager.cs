@@ -287,7 +287,7 @@ public class BloxManager : MonoBehaviour
 
 			Dictionary<Vector3int, VoxelData> currentVoxels = getCurrentVoxels (newData);
 			
-			saveUndo(getAction(currentVoxels.CloneWithVector3Key() as Dictionary<Vector3int, VoxelData>, EditorAction.ActionType.PAINT), false);
+			saveUndo(getAction(currentVoxels.CloneWithVector3Key(), EditorAction.ActionType.PAINT), false);
 		}
 		
 		foreach(VoxelData voxel in newData.Values){
@@ -384,7 +384,7 @@ public class BloxManager : MonoBehaviour
 		
 		Dictionary<Vector3int, VoxelData> newData; 
 		if ( pData == null){
-			newData = _copyBuffer.CloneWithVector3Key() as Dictionary<Vector3int, VoxelData>;
+			newData = _copyBuffer.CloneWithVector3Key();
 		}else{ 
 			newData = pData;
 		}

@@ -176,7 +176,7 @@ public class EditorManager : AbstractUIEditor
 					}else{
 						Vector3 maxVoxel = Vector3.one;
 						foreach(VoxelData voxel in selectedPrefab.Voxels.Values){
-							maxVoxel = new Vector3(Mathf.Max (maxVoxel.x, (int)voxel.Position.x), Mathf.Max (maxVoxel.y, (int)voxel.Position.y), Mathf.Max (maxVoxel.z, (int)voxel.Position.z));
+							maxVoxel = new Vector3(Mathf.Max (maxVoxel.x, voxel.Position.x), Mathf.Max (maxVoxel.y, voxel.Position.y), Mathf.Max (maxVoxel.z, voxel.Position.z));
 						}
 						if(cursor != null){
 							cursor.hideGrids();
