@@ -25,8 +25,7 @@ public class VoxelData : System.ICloneable {
 
 	public object Clone()
 	{
-		VoxelData vd = new VoxelData( _position, _voxelStyle, isLandLocked);
-		return vd;
+		return new VoxelData( _position, _voxelStyle, isLandLocked);
 	}
 
 	private Vector3int _position;
