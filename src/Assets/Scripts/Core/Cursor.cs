@@ -245,7 +245,7 @@ public class Cursor : MonoBehaviour {
 		Dictionary<VoxelData, Vector3> tmpVoxel = new Dictionary<VoxelData, Vector3>();
 		foreach(VoxelData voxel in voxels.Values) {
 			Vector3 centerPos = new Vector3(voxel.Position.x - (width - 1) / 2.0f, voxel.Position.y - (height - 1) / 2.0f, voxel.Position.z - (depth - 1) / 2.0f);
-			centerPos = rotateVoxel2(centerPos, rotationDir);
+			centerPos = rotateVector(centerPos, rotationDir);
 			tmpVoxel.Add(voxel, centerPos);
 		}
 		if(rotationDir == Vector3.left || rotationDir == Vector3.right) {
@@ -304,7 +304,7 @@ public class Cursor : MonoBehaviour {
 		_appManager.externalInterface.send("HideLoading");
 	}
 	
-	private Vector3 rotateVoxel2(Vector3 pVector, Vector3 pAxis) {
+	private Vector3 rotateVector(Vector3 pVector, Vector3 pAxis) {
 		if(pAxis == Vector3.up) {
 			return new Vector3(-pVector.z, pVector.y, pVector.x);
 		}
