@@ -3,7 +3,7 @@ using System.IO.Compression;
 using System.Linq;
 using Xunit;
 
-// issue 5: the avatar built from the feature zips that the native app leaves in Documents
+// the avatar built from the feature zips that the native app leaves in Documents
 public class AvatarTests
 {
     private const string FEATURES = "setAvatarFeatures-0&HAIR_1&haircuts/hair-1&CLOTHES_1&clothes/clothes-3&EYEBROW_1&eyebrows/eyebrow"

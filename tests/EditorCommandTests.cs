@@ -4,7 +4,7 @@ using Brilafen.Editor;
 using UnityEngine;
 using Xunit;
 
-// issue 4: the Editor's commands by message, with the SELECT cursor over part of the model
+// the Editor's commands by message, with the SELECT cursor over part of the model
 public class EditorCommandTests
 {
     private const string ORIGINAL = "0,0,0,FF0000|1,0,0,FF0000|1,1,0,00FF00|5,0,0,0000FF";

@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// issue 2: scenes, loading, reading, exporting and capturing a model, the camera and the model's transform by message
+// scenes, loading, reading, exporting and capturing a model, the camera and the model's transform by message
 public class MessageTests
 {
     private const string MODEL = "LoadBloxData-[[10,0,0,FF0000,0],[11,0,0,FF0000,0],[10,1,0,00FF00,0]]";

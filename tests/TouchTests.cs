@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// issue 3: the gestures that reach the Editor's tools, the Preview and the AvatarEditor
+// the gestures that reach the Editor's tools, the Preview and the AvatarEditor
 public class TouchTests
 {
     // a red row (0..2, 0, 0), a green voxel above its start and one far to the right, out of the cursor's grid
